@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Timely.Calculator;
+using Timely.Forms.Resources;
+using Timely.Forms.Services;
+
+namespace Timely.Forms.Code
+{
+    public static class InputExtensions
+    {
+        public static bool IsCodeOperator(this ButtonCode code)
+        {
+            switch (code)
+            {
+                case ButtonCode.Plus:
+                case ButtonCode.Minus:
+                case ButtonCode.Star:
+                case ButtonCode.Slash:
+                case ButtonCode.Question:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public static IList<ButtonCode> ToButtonCodes(this string expression, IButtonService buttonService)
+        {
+            var chars = expression.ToCharArray();
+            var result = new List<ButtonCode>();
+
+            foreach (var c in chars)
+            {
+                // Whitespace ends the parse, so anything after the first space is ignored rather
+                // than skipped.
+                if (char.IsWhiteSpace(c))
+                    break;
+
+                // A character with no matching code throws and names that character. An empty
+                // string gives an empty list.
+                if (buttonService.TryGetCode(c, out var bc))
+                    result.Add(bc);
+                else
+                    throw new InvalidOperationException(string.Format(AppResources.SyntaxErrorItem, c));
+            }
+
+            return result;
+        }
+
+        public static void FixupExpression(this IList<ButtonCode> input)
+        {
+            if (!input.Any())
+                return;
+
+            var index = input.Count - 1;
+            var lastCode = input[index];
+
+            // A trailing code from Function to Function+3 is stepped over so the code before it is
+            // checked, but only when another code exists.
+            if (lastCode >= ButtonCode.Function && lastCode <= ButtonCode.Function + 3 && input.Count > 1)
+            {
+                --index;
+                lastCode = input[index];
+            }
+
+            // A dangling operator other than Question is dropped, so [1, Plus] becomes [1].
+            if (lastCode.IsCodeOperator() && lastCode != ButtonCode.Question)
+                input.RemoveAt(index);
+
+            // Closes every open bracket; two unmatched LeftBrackets add two RightBrackets. A zero
+            // or negative difference adds none.
+            var diff = input.ParenthesesDiff();
+
+            for (var i = 0; i < diff; ++i)
+                input.Add(ButtonCode.RightBracket);
+        }
+
+        public static void InputFixup(this IList<ButtonCode> input, ButtonCode nextCode)
+        {
+            if (!input.Any())
+                return;
+
+            var lastCode = input.LastOrDefault();
+
+            // A new operator replaces the previous one: the old one is removed and the caller then
+            // appends the new one.
+            if (nextCode.IsCodeOperator() && lastCode.IsCodeOperator() && lastCode != ButtonCode.Question)
+            {
+                input.RemoveAt(input.Count - 1);
+                return;
+            }
+
+            if (nextCode == ButtonCode.Point || nextCode == ButtonCode.Time)
+            {
+                // Point or Time straight after an operator gets a leading Zero, so "1+" followed
+                // by Point becomes "1+0.".
+                if (lastCode.IsCodeOperator())
+                    input.Add(ButtonCode.Zero);
+            }
+        }
+
+        public static bool CanApplyCode(this IList<ButtonCode> input, ButtonCode nextCode)
+        {
+            // This mutates the input even when the result is false.
+            input.InputFixup(nextCode);
+
+            var lastCode = input.LastOrDefault();
+
+            if (nextCode == ButtonCode.Point)
+            {
+                // Point needs a code from 0 to Nine before it and no Point in the current run of
+                // such codes.
+                if (lastCode < 0 || lastCode > ButtonCode.Nine || input.OperandPointCount() > 0)
+                    return false;
+            }
+
+            if (nextCode == ButtonCode.Time)
+            {
+                // At most two Time separators are allowed per operand, as in h:m:s.
+                if (lastCode == ButtonCode.Point || input.OperandColonCount() >= 2)
+                    return false;
+            }
+
+            if (nextCode == ButtonCode.RightBracket)
+            {
+                if (lastCode == ButtonCode.LeftBracket || input.ParenthesesDiff() <= 0)
+                    return false;
+            }
+
+            return true;
+        }
+
+        private static int OperandColonCount(this IList<ButtonCode> input)
+        {
+            var count = 0;
+
+            if (input.Any())
+            {
+                // Scans back to the nearest operator; brackets and digits do not stop it.
+                for (var i = input.Count - 1; i >= 0; i--)
+                {
+                    var bc = input.ElementAt(i);
+
+                    if (bc == ButtonCode.Time)
+                        ++count;
+                    else if (bc.IsCodeOperator())
+                        break;
+                }
+            }
+
+            return count;
+        }
+
+        private static int OperandPointCount(this IList<ButtonCode> input)
+        {
+            var count = 0;
+
+            if (input.Any())
+            {
+                for (var i = input.Count - 1; i >= 0; i--)
+                {
+                    var bc = input.ElementAt(i);
+
+                    if (bc == ButtonCode.Point)
+                        ++count;
+                    else if (bc < 0 || bc > ButtonCode.Nine)
+                        break;
+                }
+            }
+
+            return count;
+        }
+
+        private static int ParenthesesDiff(this IList<ButtonCode> input)
+        {
+            var start = input.Count(bc => bc == ButtonCode.LeftBracket);
+            var end = input.Count(bc => bc == ButtonCode.RightBracket);
+            return start - end;
+        }
+    }
+}

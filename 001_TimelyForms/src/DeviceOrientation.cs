@@ -1,0 +1,12 @@
+namespace Timely.Forms
+{
+    public enum DeviceOrientation
+    {
+        /// <summary>
+        /// None is used when portrait lock is off.
+        /// </summary>
+        None,
+        Portrait,
+        Landscape
+    }
+}

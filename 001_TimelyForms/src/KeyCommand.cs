@@ -1,0 +1,9 @@
+namespace Timely.Forms
+{
+    public enum KeyCommand
+    {
+        Cut,
+        Copy,
+        Paste
+    }
+}

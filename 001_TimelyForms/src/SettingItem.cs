@@ -1,0 +1,14 @@
+namespace Timely.Forms
+{
+    public enum SettingItem
+    {
+        Cut,
+        Copy,
+        Paste,
+        History,
+        PortraitLock,
+        Theme,
+        RateApp,
+        SendFeedback
+    }
+}

@@ -1,0 +1,8 @@
+using Rg.Plugins.Popup.Pages;
+
+namespace Timely.Forms
+{
+    public partial class SettingsPage : PopupPage
+    {
+    }
+}

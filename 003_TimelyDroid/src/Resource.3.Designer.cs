@@ -1,0 +1,46 @@
+#pragma warning disable 1591
+
+namespace Timely.Droid {
+	
+	
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.3.3.31")]
+	public partial class Resource {
+		public partial class Xml {
+			
+			// aapt resource value: 0x7f0b0000
+			public const int image_share_filepaths = 2131820544;
+			
+			// aapt resource value: 0x7f0b0001
+			public const int standalone_badge = 2131820545;
+			
+			// aapt resource value: 0x7f0b0002
+			public const int standalone_badge_gravity_bottom_end = 2131820546;
+			
+			// aapt resource value: 0x7f0b0003
+			public const int standalone_badge_gravity_bottom_start = 2131820547;
+			
+			// aapt resource value: 0x7f0b0004
+			public const int standalone_badge_gravity_top_start = 2131820548;
+			
+			// aapt resource value: 0x7f0b0005
+			public const int standalone_badge_offset = 2131820549;
+			
+			// aapt resource value: 0x7f0b0006
+			public const int xamarin_essentials_fileprovider_file_paths = 2131820550;
+			
+			static Xml() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml() {
+			}
+		}
+		
+		public partial class Styleable {
+			
+			private Styleable() {
+			}
+		}
+	}
+}
+#pragma warning restore 1591

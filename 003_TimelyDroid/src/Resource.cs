@@ -1,0 +1,20 @@
+using Android.Runtime;
+#nullable enable
+namespace Timely.Droid
+{
+	public partial class Resource
+	{
+		public partial class Style {
+			
+			static Style ()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues ();
+			}
+			
+			private Style()
+			{
+			}
+		}
+		
+	}
+}
