@@ -117,10 +117,11 @@ namespace Timely.Calculator
                     else if (Operation.IsDefined(currentChar))
                     {
                         // '+' or '-' is unary at the start, or right after another operator, when
-                        // operands and operators are equal in count. In 2×-3, one operand and one
-                        // operator precede the '-'.
+                        // operands and pending binary operators are equal in count. In 2×-3, one
+                        // operand and one operator precede the '-'; brackets, unary minus and a
+                        // percentage take no operand of their own, so they are not counted.
                         if ((Operation.IsOp(currentChar, Operation.Subtraction) || Operation.IsOp(currentChar, Operation.Addition))
-                                && (_expressionStack.Count == 0 || _expressionStack.Count == _operatorStack.Count))
+                                && (_expressionStack.Count == 0 || _expressionStack.Count == _operatorStack.Count(s => s is Operation o && o.NumberOfOperands == 2 && o != Operation.Percentage)))
                         {
                             if (Operation.IsOp(currentChar, Operation.Subtraction))
                             {
