@@ -4,6 +4,8 @@ namespace Timely.Forms
     {
         Cut,
         Copy,
-        Paste
+        Paste,
+        Undo,
+        Redo
     }
 }

@@ -8,10 +8,15 @@ using Timely.Forms.Services;
 using Timely.Forms.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Essentials;
+using Timely.Forms.Code;
+using MvvmHelpers.Commands;
+using Xamarin.Forms.Xaml;
 
 namespace Timely.Forms
 {
-    public partial class MainPage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MainPage : ContentPage
     {
         private readonly IFeatureService _featureService;
         private SettingsPage _settingsPage;

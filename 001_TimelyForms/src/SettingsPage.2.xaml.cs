@@ -20,11 +20,6 @@ namespace Timely.Forms
             InitializeComponent();
         }
 
-        void VersionTapped(object sender, System.EventArgs e)
-        {
-            Device.OpenUri(new System.Uri("https://timely.example/timely-forms-changelog.html"));
-        }
-
         protected override bool OnBackButtonPressed()
         {
             return true;
@@ -33,11 +28,6 @@ namespace Timely.Forms
         protected override bool OnBackgroundClicked()
         {
             return false;
-        }
-
-        void HistoryTapped(object sender, System.EventArgs e)
-        {
-            MainViewModel.Instance.SettingItemTappedCommand.Execute(SettingItem.History);
         }
 
         void InitializeComponent()

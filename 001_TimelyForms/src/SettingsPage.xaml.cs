@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using Timely.Forms.Code;
 using Timely.Forms.Resources;
-using Timely.Forms.Resources.Styles;
 using Timely.Forms.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -28,10 +27,10 @@ namespace Timely.Forms
             {
                 switch (val)
                 {
-                    case Calculator.TimeShortFormatType.MinutesAndSeconds:
+                    case Calculator.TimeShortFormatType.MmSs:
                         ShortTimeFormatPicker.Items.Add("MM:SS");
                         break;
-                    case Calculator.TimeShortFormatType.HoursAndMinutes:
+                    case Calculator.TimeShortFormatType.HhMm:
                         ShortTimeFormatPicker.Items.Add("HH:MM");
                         break;
                 }

@@ -19,5 +19,8 @@ namespace Timely.Forms.Code
         public string Expression { get; }
 
         public Warp Result { get; }
+
+        /// <summary>The result that this calculation continued from, if any.</summary>
+        public Warp Previous => _previous;
     }
 }

@@ -13,11 +13,11 @@ namespace Timely.Forms.Code
         {
             switch (code)
             {
-                case ButtonCode.Plus:
-                case ButtonCode.Minus:
-                case ButtonCode.Star:
-                case ButtonCode.Slash:
-                case ButtonCode.Question:
+                case ButtonCode.Add:
+                case ButtonCode.Subtract:
+                case ButtonCode.Multiply:
+                case ButtonCode.Divide:
+                case ButtonCode.Percent:
                     return true;
                 default:
                     return false;
@@ -55,16 +55,16 @@ namespace Timely.Forms.Code
             var index = input.Count - 1;
             var lastCode = input[index];
 
-            // A trailing code from Function to Function+3 is stepped over so the code before it is
+            // A trailing code from Days to Days+3 (a time unit) is stepped over so the code before it is
             // checked, but only when another code exists.
-            if (lastCode >= ButtonCode.Function && lastCode <= ButtonCode.Function + 3 && input.Count > 1)
+            if (lastCode >= ButtonCode.Days && lastCode <= ButtonCode.Days + 3 && input.Count > 1)
             {
                 --index;
                 lastCode = input[index];
             }
 
-            // A dangling operator other than Question is dropped, so [1, Plus] becomes [1].
-            if (lastCode.IsCodeOperator() && lastCode != ButtonCode.Question)
+            // A dangling operator other than Percent is dropped, so [1, Add] becomes [1].
+            if (lastCode.IsCodeOperator() && lastCode != ButtonCode.Percent)
                 input.RemoveAt(index);
 
             // Closes every open bracket; two unmatched LeftBrackets add two RightBrackets. A zero
@@ -72,7 +72,7 @@ namespace Timely.Forms.Code
             var diff = input.ParenthesesDiff();
 
             for (var i = 0; i < diff; ++i)
-                input.Add(ButtonCode.RightBracket);
+                input.Add(ButtonCode.RParentheses);
         }
 
         public static void InputFixup(this IList<ButtonCode> input, ButtonCode nextCode)
@@ -84,13 +84,13 @@ namespace Timely.Forms.Code
 
             // A new operator replaces the previous one: the old one is removed and the caller then
             // appends the new one.
-            if (nextCode.IsCodeOperator() && lastCode.IsCodeOperator() && lastCode != ButtonCode.Question)
+            if (nextCode.IsCodeOperator() && lastCode.IsCodeOperator() && lastCode != ButtonCode.Percent)
             {
                 input.RemoveAt(input.Count - 1);
                 return;
             }
 
-            if (nextCode == ButtonCode.Point || nextCode == ButtonCode.Time)
+            if (nextCode == ButtonCode.DecimalSeparator || nextCode == ButtonCode.TimeSeparator)
             {
                 // Point or Time straight after an operator gets a leading Zero, so "1+" followed
                 // by Point becomes "1+0.".
@@ -106,7 +106,7 @@ namespace Timely.Forms.Code
 
             var lastCode = input.LastOrDefault();
 
-            if (nextCode == ButtonCode.Point)
+            if (nextCode == ButtonCode.DecimalSeparator)
             {
                 // Point needs a code from 0 to Nine before it and no Point in the current run of
                 // such codes.
@@ -114,16 +114,16 @@ namespace Timely.Forms.Code
                     return false;
             }
 
-            if (nextCode == ButtonCode.Time)
+            if (nextCode == ButtonCode.TimeSeparator)
             {
                 // At most two Time separators are allowed per operand, as in h:m:s.
-                if (lastCode == ButtonCode.Point || input.OperandColonCount() >= 2)
+                if (lastCode == ButtonCode.DecimalSeparator || input.OperandColonCount() >= 2)
                     return false;
             }
 
-            if (nextCode == ButtonCode.RightBracket)
+            if (nextCode == ButtonCode.RParentheses)
             {
-                if (lastCode == ButtonCode.LeftBracket || input.ParenthesesDiff() <= 0)
+                if (lastCode == ButtonCode.LParentheses || input.ParenthesesDiff() <= 0)
                     return false;
             }
 
@@ -141,7 +141,7 @@ namespace Timely.Forms.Code
                 {
                     var bc = input.ElementAt(i);
 
-                    if (bc == ButtonCode.Time)
+                    if (bc == ButtonCode.TimeSeparator)
                         ++count;
                     else if (bc.IsCodeOperator())
                         break;
@@ -161,7 +161,7 @@ namespace Timely.Forms.Code
                 {
                     var bc = input.ElementAt(i);
 
-                    if (bc == ButtonCode.Point)
+                    if (bc == ButtonCode.DecimalSeparator)
                         ++count;
                     else if (bc < 0 || bc > ButtonCode.Nine)
                         break;
@@ -173,8 +173,8 @@ namespace Timely.Forms.Code
 
         private static int ParenthesesDiff(this IList<ButtonCode> input)
         {
-            var start = input.Count(bc => bc == ButtonCode.LeftBracket);
-            var end = input.Count(bc => bc == ButtonCode.RightBracket);
+            var start = input.Count(bc => bc == ButtonCode.LParentheses);
+            var end = input.Count(bc => bc == ButtonCode.RParentheses);
             return start - end;
         }
     }

@@ -34,14 +34,14 @@ namespace Timely.Forms.Services
                 { ButtonCode.Multiply, '×' },
                 { ButtonCode.Add, '+' },
                 { ButtonCode.Subtract, '-' },
-                { ButtonCode.Percentage, '%' },
+                { ButtonCode.Percent, '%' },
 
-                { ButtonCode.Decimal, DecimalSeparator },
+                { ButtonCode.DecimalSeparator, DecimalSeparator },
                 { ButtonCode.GroupSeparator, GroupSeparator },
                 { ButtonCode.TimeSeparator, TimeSeparator },
 
-                { ButtonCode.OpenBracket, '(' },
-                { ButtonCode.CloseBracket, ')' },
+                { ButtonCode.LParentheses, '(' },
+                { ButtonCode.RParentheses, ')' },
             };
 
             _charLookup = _codeLookup.ToDictionary(e => e.Value, e => e.Key);

@@ -37,6 +37,7 @@ namespace Timely.Forms.ViewModels
         private AsyncCommand<SettingItem> _settingItemTappedCommand;
         private MvvmHelpers.Commands.Command _clearHistoryCommand;
         private MvvmHelpers.Commands.Command<ButtonCode> _buttonTappedCommand;
+        private MvvmHelpers.Commands.Command<Calculation> _historyTappedCommand;
         #endregion
 
         public event EventHandler<SettingItem> SettingItemSelected;
@@ -70,7 +71,7 @@ namespace Timely.Forms.ViewModels
                 if (_prefService.PortraitLock != value)
                 {
                     _prefService.PortraitLock = value;
-                    ThemeManager.SetOrientation(value ? DeviceOrientation.Portrait : DeviceOrientation.Landscape);
+                    ThemeManager.SetOrientation(value ? DeviceOrientation.Portrait : DeviceOrientation.None);
                     OnPropertyChanged(nameof(PortraitLock));
                 }
             }
@@ -189,6 +190,11 @@ namespace Timely.Forms.ViewModels
         {
             get => _buttonTappedCommand ?? (_buttonTappedCommand = new MvvmHelpers.Commands.Command<ButtonCode>(ButtonTapped));
         }
+
+        public MvvmHelpers.Commands.Command<Calculation> HistoryTappedCommand
+        {
+            get => _historyTappedCommand ?? (_historyTappedCommand = new MvvmHelpers.Commands.Command<Calculation>(HistoryTapped));
+        }
         #endregion
 
         #region Methods
@@ -200,7 +206,7 @@ namespace Timely.Forms.ViewModels
             {
                 case SettingItem.Cut:
                     await Clipboard.SetTextAsync(ExpressionText);
-                    ButtonTappedCommand.Execute(ButtonCode.CE);
+                    ButtonTappedCommand.Execute(ButtonCode.Clear);
                     break;
                 case SettingItem.Copy:
                     await Clipboard.SetTextAsync(ExpressionText);
@@ -269,6 +275,16 @@ namespace Timely.Forms.ViewModels
             DisplayHistory.Clear();
         }
 
+        private void HistoryTapped(Calculation calculation)
+        {
+            _input.Clear();
+            _input.AddRange(calculation.Input);
+            _previousResult = calculation.Previous;
+            _previousFormattedResult = null;
+            ExpressionText = GetExpression(_input);
+            ExpressionHistoryText = string.Empty;
+        }
+
         private void ButtonTapped(ButtonCode bc)
         {
             if (ExpressionText == _zeroString)
@@ -276,22 +292,22 @@ namespace Timely.Forms.ViewModels
                 ExpressionText = string.Empty;
             }
 
-            if (_input.LastOrDefault() == ButtonCode.Evaluated && bc >= ButtonCode.ZeroKey && bc <= ButtonCode.NineKey)
+            if (_input.LastOrDefault() == ButtonCode.PreviousResult && bc >= ButtonCode.Zero && bc <= ButtonCode.Nine)
             {
                 _input.Clear();
             }
 
-            if ((bc != ButtonCode.Back && bc != ButtonCode.CE && bc != ButtonCode.Equal && bc != ButtonCode.Days &&
+            if ((bc != ButtonCode.Backspace && bc != ButtonCode.Clear && bc != ButtonCode.Execute && bc != ButtonCode.Days &&
                 bc != ButtonCode.Hours && bc != ButtonCode.Minutes && bc != ButtonCode.Seconds) && _input.CanApplyCode(bc))
             {
                 if (!_input.Any())
                 {
-                    if (bc == ButtonCode.AddKey || bc == ButtonCode.SubtractKey || bc == ButtonCode.Dot || bc == ButtonCode.DecimalSeparatorKey || bc == ButtonCode.Colon)
+                    if (bc == ButtonCode.Add || bc == ButtonCode.Subtract || bc == ButtonCode.DecimalSeparator || bc == ButtonCode.TimeSeparator)
                     {
-                        _input.Add(ButtonCode.ZeroKey);
+                        _input.Add(ButtonCode.Zero);
                     }
                 }
-                else if (_input.Count == 1 && _input[0] == ButtonCode.ZeroKey && bc >= ButtonCode.OneKey && bc <= ButtonCode.NineKey)
+                else if (_input.Count == 1 && _input[0] == ButtonCode.Zero && bc >= ButtonCode.One && bc <= ButtonCode.Nine)
                 {
                     _input.RemoveAt(0);
                 }
@@ -301,11 +317,11 @@ namespace Timely.Forms.ViewModels
 
             switch (bc)
             {
-                case ButtonCode.CE:
+                case ButtonCode.Clear:
                     _input.Clear();
                     break;
-                case ButtonCode.Back:
-                    if (_input.Any() && _input.LastOrDefault() != ButtonCode.OpenParenKey)
+                case ButtonCode.Backspace:
+                    if (_input.Any() && _input.LastOrDefault() != ButtonCode.LParentheses)
                     {
                         _input.RemoveAt(_input.Count - 1);
                     }
@@ -314,10 +330,10 @@ namespace Timely.Forms.ViewModels
                 case ButtonCode.Hours:
                 case ButtonCode.Minutes:
                 case ButtonCode.Seconds:
-                case ButtonCode.Equal:
+                case ButtonCode.Execute:
                     if (_input.Count != 0)
                     {
-                        if (!(_input.Count == 1 && _input[0] == ButtonCode.OpenParenKey))
+                        if (!(_input.Count == 1 && _input[0] == ButtonCode.LParentheses))
                         {
                             try
                             {
@@ -330,7 +346,7 @@ namespace Timely.Forms.ViewModels
                                 //Evaluated
                                 Warp lastResult = null;
                                 Warp formattedResult = null;
-                                if (_input.FirstOrDefault() == ButtonCode.Evaluated)
+                                if (_input.FirstOrDefault() == ButtonCode.PreviousResult)
                                 {
                                     inputCodes = _input.GetRange(1, _input.Count - 1);
                                     lastResult = _previousResult;
@@ -352,7 +368,7 @@ namespace Timely.Forms.ViewModels
                                     _previousResult = result;
                                     _previousFormattedResult = null;
                                     ExpressionHistoryText = ExpressionText;
-                                    var item = new Calculation(lastResult, result, _input.ToList(), ExpressionText);
+                                    var item = new Calculation(formattedResult ?? lastResult, result, _input.ToList(), ExpressionText);
 
                                     DisplayHistory.Add(item);
                                 }
@@ -397,7 +413,7 @@ namespace Timely.Forms.ViewModels
 
                                 ExpressionText = result.ToString(result.GetNumber() != null && DigitGrouping ? "#,##0.##########" : typeString, Decimals, TimeShortFormat);
                                 _input.Clear();
-                                _input.Add(ButtonCode.Evaluated);
+                                _input.Add(ButtonCode.PreviousResult);
                             }
                             catch (Exception ex)
                             {
@@ -423,7 +439,7 @@ namespace Timely.Forms.ViewModels
                     break;
             }
 
-            if (bc != ButtonCode.Equal && bc != ButtonCode.Days && bc != ButtonCode.Hours && bc != ButtonCode.Minutes && bc != ButtonCode.Seconds)
+            if (bc != ButtonCode.Execute && bc != ButtonCode.Days && bc != ButtonCode.Hours && bc != ButtonCode.Minutes && bc != ButtonCode.Seconds)
             {
                 ExpressionText = GetExpression(_input);
                 ExpressionHistoryText = string.Empty;
@@ -445,7 +461,7 @@ namespace Timely.Forms.ViewModels
                 {
                     _expressionBuilder.Append(c);
                 }
-                else if (bc == ButtonCode.Evaluated)
+                else if (bc == ButtonCode.PreviousResult)
                 {
                     var previousResult = _previousFormattedResult ?? _previousResult;
                     _expressionBuilder.Append(previousResult.ToString(previousResult.GetNumber() != null && DigitGrouping ? "#,##0.##########" : string.Empty, Decimals, TimeShortFormat));
@@ -458,16 +474,16 @@ namespace Timely.Forms.ViewModels
                 for (int i = resultNumberIndex > 0 ? 1 : 0, j = codes.Count() - 1; j >= i; j--)
                 {
                     var currentIndex = j;
-                    if (codes[j] >= ButtonCode.ZeroKey && codes[j] <= ButtonCode.NineKey)
+                    if (codes[j] >= ButtonCode.Zero && codes[j] <= ButtonCode.Nine)
                     {
                         var firstNumberIndex = currentIndex;
                         for (var k = j; k >= i; k--)
                         {
-                            if (codes[k] >= ButtonCode.ZeroKey && codes[k] <= ButtonCode.NineKey)
+                            if (codes[k] >= ButtonCode.Zero && codes[k] <= ButtonCode.Nine)
                             {
                                 firstNumberIndex = k;
                             }
-                            else if (codes[k] == ButtonCode.DecimalSeparatorKey)
+                            else if (codes[k] == ButtonCode.DecimalSeparator)
                             {
                                 firstNumberIndex = currentIndex;
                                 break;

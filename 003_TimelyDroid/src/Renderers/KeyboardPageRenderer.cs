@@ -77,21 +77,21 @@ namespace Timely.Droid.Renderers
             {
                 switch (buttonCode)
                 {
-                    case ButtonCode.NUM_6:
+                    case ButtonCode.Six:
                         break;
-                    case ButtonCode.NUM_7:
+                    case ButtonCode.Seven:
                         break;
-                    case ButtonCode.NUM_5:
-                        buttonCode = ButtonCode.PERCENT;
+                    case ButtonCode.Five:
+                        buttonCode = ButtonCode.Percent;
                         break;
-                    case ButtonCode.NUM_8:
-                        buttonCode = ButtonCode.TIMES;
+                    case ButtonCode.Eight:
+                        buttonCode = ButtonCode.Multiply;
                         break;
-                    case ButtonCode.NUM_9:
-                        buttonCode = ButtonCode.LEFT_PAREN;
+                    case ButtonCode.Nine:
+                        buttonCode = ButtonCode.LParentheses;
                         break;
-                    case ButtonCode.NUM_0:
-                        buttonCode = ButtonCode.RIGHT_PAREN;
+                    case ButtonCode.Zero:
+                        buttonCode = ButtonCode.RParentheses;
                         break;
                 }
             }
@@ -99,57 +99,57 @@ namespace Timely.Droid.Renderers
             switch (keyCode)
             {
                 case Keycode.NumpadLeftParen:
-                    buttonCode = ButtonCode.LEFT_PAREN;
+                    buttonCode = ButtonCode.LParentheses;
                     break;
                 case Keycode.NumpadRightParen:
-                    buttonCode = ButtonCode.RIGHT_PAREN;
+                    buttonCode = ButtonCode.RParentheses;
                     break;
                 case Keycode.Period:
-                    buttonCode = ButtonCode.DEC;
+                    buttonCode = ButtonCode.DecimalSeparator;
                     break;
                 case Keycode.Semicolon:
                     if ((e.Modifiers & (MetaKeyStates.ShiftOn | MetaKeyStates.ShiftLeftOn | MetaKeyStates.ShiftRightOn)) != 0)
-                        buttonCode = ButtonCode.COLON;
+                        buttonCode = ButtonCode.TimeSeparator;
                     break;
                 case Keycode.Equals:
                     buttonCode = (e.Modifiers & (MetaKeyStates.ShiftOn | MetaKeyStates.ShiftLeftOn | MetaKeyStates.ShiftRightOn)) != 0 ?
-                    ButtonCode.PLUS : ButtonCode.EQUALS;
+                    ButtonCode.Add : ButtonCode.Execute;
                     break;
                 case Keycode.Enter:
                 case Keycode.NumpadEquals:
-                    buttonCode = ButtonCode.EQUALS;
+                    buttonCode = ButtonCode.Execute;
                     break;
                 case Keycode.NumpadAdd:
-                    buttonCode = ButtonCode.PLUS;
+                    buttonCode = ButtonCode.Add;
                     break;
                 case Keycode.Minus:
                 case Keycode.NumpadSubtract:
-                    buttonCode = ButtonCode.MINUS;
+                    buttonCode = ButtonCode.Subtract;
                     break;
                 case Keycode.NumpadMultiply:
-                    buttonCode = ButtonCode.TIMES;
+                    buttonCode = ButtonCode.Multiply;
                     break;
                 case Keycode.Slash:
                 case Keycode.NumpadDivide:
-                    buttonCode = ButtonCode.DIV;
+                    buttonCode = ButtonCode.Divide;
                     break;
                 case Keycode.D:
-                    buttonCode = ButtonCode.DAY;
+                    buttonCode = ButtonCode.Days;
                     break;
                 case Keycode.H:
-                    buttonCode = ButtonCode.HOUR;
+                    buttonCode = ButtonCode.Hours;
                     break;
                 case Keycode.M:
-                    buttonCode = ButtonCode.MINUTE;
+                    buttonCode = ButtonCode.Minutes;
                     break;
                 case Keycode.S:
-                    buttonCode = ButtonCode.SECOND;
+                    buttonCode = ButtonCode.Seconds;
                     break;
                 case Keycode.C:
-                    buttonCode = ButtonCode.CLEAR;
+                    buttonCode = ButtonCode.Clear;
                     break;
                 case Keycode.Del:
-                    buttonCode = ButtonCode.DELETE;
+                    buttonCode = ButtonCode.Backspace;
                     break;
             }
 
