@@ -140,11 +140,21 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnStart();
             var page = _application.MainPage;
-            Platform.CreateRendererWithContext(page, this);
+            Render(page);
+            page.DescendantAdded += (sender, e) => Render(e.Element);
             var metrics = Resources.DisplayMetrics;
             page.Layout(new Rectangle(0, 0, metrics.WidthPixels / metrics.Density, metrics.HeightPixels / metrics.Density));
             page.SendAppearing();
             _application.SendStart();
+        }
+
+        /// <summary>Gives the element and all within it to the platform, as their renderers would be made.</summary>
+        private void Render(Element element)
+        {
+            if (element is VisualElement visual)
+                Platform.CreateRendererWithContext(visual, this);
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                Render(child);
         }
     }
 
@@ -156,9 +166,10 @@ namespace Xamarin.Forms.Platform.Android
         public static IVisualElementRenderer GetRenderer(VisualElement element) =>
             Renderers.TryGetValue(element, out var renderer) ? renderer : null;
 
-        /// <summary>Makes the registered renderer for the element; null when none is registered.</summary>
+        /// <summary>Gives the element to the platform and makes its registered renderer; null when none is registered.</summary>
         public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
         {
+            element.IsPlatformEnabled = true;
             var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, context);
             if (renderer != null)
             {

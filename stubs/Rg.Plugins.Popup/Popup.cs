@@ -59,6 +59,7 @@ namespace Rg.Plugins.Popup.Services
         internal void Push(PopupPage page)
         {
             _popupStack.Add(page);
+            page.IsPlatformEnabled = true;
             page.Parent = Application.Current.MainPage;
             page.SendAppearing();
         }

@@ -3,6 +3,8 @@ using Android.OS;
 using Timely.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CircleButton), typeof(Timely.Droid.Renderers.CircleButtonRenderer))]
+
 namespace Timely.Droid.Renderers
 {
     [Android.Runtime.Preserve(AllMembers = true)]

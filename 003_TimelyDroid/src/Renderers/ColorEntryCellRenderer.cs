@@ -4,6 +4,8 @@ using Android.Widget;
 using Timely.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportCell(typeof(ColorEntryCell), typeof(Timely.Droid.Renderers.ColorEntryCellRenderer))]
+
 namespace Timely.Droid.Renderers
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -5,6 +5,8 @@ using Timely.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportCell(typeof(ColorSwitchCell), typeof(Timely.Droid.Renderers.ColorSwitchCellRenderer))]
+
 namespace Timely.Droid.Renderers
 {
     [Android.Runtime.Preserve(AllMembers = true)]

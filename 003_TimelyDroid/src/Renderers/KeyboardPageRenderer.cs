@@ -6,6 +6,8 @@ using Timely.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(MainPage), typeof(Timely.Droid.Renderers.KeyboardPageRenderer))]
+
 namespace Timely.Droid.Renderers
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -4,6 +4,8 @@ using Timely.Forms.Services;
 using Xamarin.Essentials;
 using Android.Content.Res;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Timely.Droid.Services.EnvironmentService_Droid))]
+
 namespace Timely.Droid.Services
 {
     [Android.Runtime.Preserve(AllMembers = true)]

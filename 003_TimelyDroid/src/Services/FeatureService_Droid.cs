@@ -4,6 +4,8 @@ using Android.Graphics;
 using Android.Widget;
 using Timely.Forms.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Timely.Droid.Services.FeatureService_Droid))]
+
 namespace Timely.Droid.Services
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -5,6 +5,8 @@ using Timely.Forms.Code;
 using Timely.Forms.Services;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Timely.Droid.Services.LocaliseService_Droid))]
+
 namespace Timely.Droid.Services
 {
     [Android.Runtime.Preserve(AllMembers = true)]
