@@ -48,6 +48,8 @@ namespace Timely.Tests
         public void Dispose()
         {
             Console.SetOut(_console);
+            if (Directory.Exists(Data))
+                Directory.Delete(Data, true);
         }
     }
 }
