@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Timely.Calculator;
 using Timely.Forms.Code;
+using Timely.Forms.Services;
 using Timely.Forms.ViewModels;
 using Xamarin.Forms;
 
@@ -27,21 +28,15 @@ namespace Timely.Forms
             new[] { ButtonCode.DecimalSeparator, ButtonCode.Zero, ButtonCode.TimeSeparator, ButtonCode.Execute },
         };
 
+        /// <summary>The keys that IButtonService has no character for.</summary>
         private static readonly Dictionary<ButtonCode, string> KeyTexts = new Dictionary<ButtonCode, string>
         {
-            { ButtonCode.Divide, "÷" },
-            { ButtonCode.Multiply, "×" },
-            { ButtonCode.Add, "+" },
-            { ButtonCode.Subtract, "-" },
-            { ButtonCode.Percent, "%" },
             { ButtonCode.Days, "D" },
             { ButtonCode.Hours, "H" },
             { ButtonCode.Minutes, "M" },
             { ButtonCode.Seconds, "S" },
             { ButtonCode.Clear, "C" },
             { ButtonCode.Backspace, "⌫" },
-            { ButtonCode.LParentheses, "(" },
-            { ButtonCode.RParentheses, ")" },
             { ButtonCode.Execute, "=" },
         };
 
@@ -109,14 +104,10 @@ namespace Timely.Forms
 
         private CircleButton CreateKey(ButtonCode code)
         {
-            var text = code <= ButtonCode.Nine ? ((int)code).ToString()
-                : code == ButtonCode.DecimalSeparator ? Vm.DecimalSeparator.ToString()
-                : code == ButtonCode.TimeSeparator ? Vm.TimeSeparator.ToString()
-                : KeyTexts[code];
             var key = new CircleButton
             {
                 CommandParameter = code,
-                Text = text
+                Text = DependencyService.Resolve<IButtonService>().TryGetChar(code, out var c) ? c.ToString() : KeyTexts[code]
             };
             key.SetBinding(Button.CommandProperty, nameof(MainViewModel.ButtonTappedCommand));
             key.SetDynamicResource(StyleProperty, KeyStyle(code));

@@ -57,8 +57,8 @@ namespace Android.Util
 {
     public class DisplayMetrics
     {
-        public float Density { get; set; } = 2;
-        public float ScaledDensity { get; set; } = 2;
+        public float Density => 2;
+        public float ScaledDensity => 2;
         public int WidthPixels { get; set; } = 720;
         public int HeightPixels { get; set; } = 1280;
     }
@@ -151,18 +151,16 @@ namespace Android.Graphics
 {
     public struct Color
     {
-        public Color(int r, int g, int b, int a)
+        public Color(int r, int g, int b)
         {
             R = (byte)r;
             G = (byte)g;
             B = (byte)b;
-            A = (byte)a;
         }
 
         public byte R { get; }
         public byte G { get; }
         public byte B { get; }
-        public byte A { get; }
 
         public override string ToString() => $"#{R:X2}{G:X2}{B:X2}";
     }
@@ -170,9 +168,7 @@ namespace Android.Graphics
     public class Rect
     {
         public int Left { get; set; }
-        public int Top { get; set; }
         public int Right { get; set; }
-        public int Bottom { get; set; }
 
         public int Width() => Right - Left;
     }
@@ -205,9 +201,7 @@ namespace Android.Graphics
         public void GetTextBounds(string text, int start, int end, Rect bounds)
         {
             bounds.Left = 0;
-            bounds.Top = -(int)Math.Round(TextSize);
             bounds.Right = (int)Math.Round((end - start) * TextSize * 0.6);
-            bounds.Bottom = 0;
         }
 
         public void Dispose()
@@ -219,7 +213,6 @@ namespace Android.Graphics
     {
         public enum Direction
         {
-            Cw = 0,
             Ccw = 1
         }
 
@@ -253,7 +246,6 @@ namespace Android.Views
 {
     public enum LayerType
     {
-        None = 0,
         Software = 1
     }
 
@@ -271,7 +263,6 @@ namespace Android.Views
     [Flags]
     public enum MetaKeyStates
     {
-        None = 0,
         ShiftOn = 0x1,
         ShiftLeftOn = 0x40,
         ShiftRightOn = 0x80,
@@ -281,18 +272,14 @@ namespace Android.Views
 
     public class KeyEvent
     {
-        public KeyEvent(Keycode keyCode, MetaKeyStates metaState)
+        public KeyEvent(MetaKeyStates modifiers)
         {
-            KeyCode = keyCode;
-            MetaState = metaState;
+            Modifiers = modifiers;
         }
 
-        public Keycode KeyCode { get; }
-        public MetaKeyStates MetaState { get; }
-
-        /// <summary>The modifier keys, without the lock keys.</summary>
-        public MetaKeyStates Modifiers => MetaState;
-        public bool IsCtrlPressed => (MetaState & MetaKeyStates.CtrlOn) != 0;
+        /// <summary>The modifier keys held with the key.</summary>
+        public MetaKeyStates Modifiers { get; }
+        public bool IsCtrlPressed => (Modifiers & MetaKeyStates.CtrlOn) != 0;
     }
 
     public class View

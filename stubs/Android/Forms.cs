@@ -118,7 +118,7 @@ namespace Xamarin.Forms.Platform.Android
     public static class ColorExtensions
     {
         public static global::Android.Graphics.Color ToAndroid(this Color self) =>
-            new global::Android.Graphics.Color((int)(self.R * 255), (int)(self.G * 255), (int)(self.B * 255), (int)(self.A * 255));
+            new global::Android.Graphics.Color((int)(self.R * 255), (int)(self.G * 255), (int)(self.B * 255));
     }
 
     public class FormsAppCompatActivity : Activity
@@ -182,7 +182,6 @@ namespace Xamarin.Forms.Platform.Android
 
     public interface IVisualElementRenderer : IRegisterable
     {
-        VisualElement Element { get; }
         View View { get; }
         void SetElement(VisualElement element);
     }
@@ -206,7 +205,6 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public TElement Element { get; private set; }
-        VisualElement IVisualElementRenderer.Element => Element;
         public View View => this;
 
         public void SetElement(VisualElement element)

@@ -201,7 +201,7 @@ namespace Timely.Device
                     continue;
                 }
 
-                _activity.CurrentFocus?.OnKeyUp(key.Item1, new KeyEvent(key.Item1, key.Item2));
+                _activity.CurrentFocus?.OnKeyUp(key.Item1, new KeyEvent(key.Item2));
             }
         }
 

@@ -83,25 +83,10 @@ namespace Xamarin.Essentials
         Virtual
     }
 
-    public readonly struct DevicePlatform : IEquatable<DevicePlatform>
+    public enum DevicePlatform
     {
-        private readonly string _name;
-
-        private DevicePlatform(string name)
-        {
-            _name = name;
-        }
-
-        public static DevicePlatform Android { get; } = new DevicePlatform(nameof(Android));
-        public static DevicePlatform iOS { get; } = new DevicePlatform(nameof(iOS));
-
-        public bool Equals(DevicePlatform other) => _name == other._name;
-        public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
-        public override int GetHashCode() => _name?.GetHashCode() ?? 0;
-        public override string ToString() => _name;
-
-        public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
-        public static bool operator !=(DevicePlatform left, DevicePlatform right) => !left.Equals(right);
+        Android,
+        iOS
     }
 
     /// <summary>A physical Android phone, so crash reports are sent.</summary>

@@ -55,7 +55,7 @@ namespace Timely.Forms.Code
             var index = input.Count - 1;
             var lastCode = input[index];
 
-            // A trailing code from Days to Days+3 (a time unit) is stepped over so the code before it is
+            // A trailing time unit, from Days to Days+3, is stepped over so the code before it is
             // checked, but only when another code exists.
             if (lastCode >= ButtonCode.Days && lastCode <= ButtonCode.Days + 3 && input.Count > 1)
             {
