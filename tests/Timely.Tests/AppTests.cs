@@ -90,7 +90,7 @@ namespace Timely.Tests
             using var session = new Session(new CultureInfo("de-DE"));
             Assert.Contains("[,] [0] [:] [=]", session.Screen);
             Assert.Equal("2,5", Display(session.Send("keys 1.5+1=")));
-            Assert.Contains("Decimal places: 6", session.Send("tap 2,5"));
+            Assert.Contains("Decimal places: 6", session.Send("tap 1,5+1"));
         }
 
         [Fact]

@@ -6,7 +6,8 @@ using Timely.Device;
 
 namespace Timely.Tests
 {
-    /// <summary>The stand-in phone started in-process with a new data folder, what it prints captured.</summary>
+    /// <summary>The stand-in phone started in-process with a new data folder, what it prints captured.
+    /// The screen leaves out the 🎄 that Warp adds to numbers on 25 December.</summary>
     public sealed class Session : IDisposable
     {
         private readonly TextWriter _console = Console.Out;
@@ -35,13 +36,13 @@ namespace Timely.Tests
         public void Restart(params string[] args)
         {
             _phone = Phone.Start(args.Concat(new[] { "--data", Data }).ToArray());
-            Screen = _phone.Screen();
+            Screen = _phone.Screen().Replace("🎄", string.Empty);
         }
 
         public string Send(params string[] lines)
         {
             foreach (var line in lines)
-                Screen = _phone.Send(line);
+                Screen = _phone.Send(line).Replace("🎄", string.Empty);
             return Screen;
         }
 

@@ -31,7 +31,7 @@ namespace Timely.Tests
         public void DecimalPlacesAreTakenFromOneToTen()
         {
             using var session = new Session();
-            Assert.Contains("Decimal places: 3", session.Send("keys 1/3=", "tap 0.333333", "enter Decimal places 3"));
+            Assert.Contains("Decimal places: 3", session.Send("keys 1/3=", "tap 1÷3", "enter Decimal places 3"));
             Assert.Contains("Decimal places: 3", session.Send("enter Decimal places 11"));
             Assert.Contains("\n0.333 (", session.Send("keys 1/3="));
         }
