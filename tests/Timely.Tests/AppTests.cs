@@ -14,7 +14,7 @@ namespace Timely.Tests
         public void StartsOnTheCalculatorScreen()
         {
             using var session = new Session();
-            Assert.StartsWith("== MainPage portrait\n0 (72)\n" + Keypad, session.Screen.Replace("\r", string.Empty));
+            Assert.StartsWith("== MainPage portrait\n0 (72)\n" + Keypad, session.Screen);
             Assert.Contains("app center: started Analytics, Crashes", session.Printed);
         }
 
@@ -23,7 +23,7 @@ namespace Timely.Tests
         {
             using var session = new Session();
             session.Send("tap 1", "tap :", "tap 3", "tap 0", "tap +", "tap 4", "tap 5", "tap =");
-            Assert.Contains("1:30+45 (30)\n02:15 (72)\n", session.Screen.Replace("\r", string.Empty));
+            Assert.Contains("1:30+45 (30)\n02:15 (72)\n", session.Screen);
         }
 
         [Fact]
@@ -36,8 +36,8 @@ namespace Timely.Tests
             Assert.Equal("5×0.", Display(session.Send("tap ⌫")));
             Assert.Equal("0", Display(session.Send("tap C")));
             Assert.Equal("1:2:3", Display(session.Send("tap 1", "tap :", "tap 2", "tap :", "tap 3", "tap :")));
-            Assert.Contains("(2+1)×2 (30)\n6 (72)", session.Send("tap C", "tap (", "tap 2", "tap +", "tap 1", "tap )", "tap ×", "tap 2", "tap =").Replace("\r", string.Empty));
-            Assert.Contains("(2 (30)\n2 (72)", session.Send("tap (", "tap 2", "tap =").Replace("\r", string.Empty));
+            Assert.Contains("(2+1)×2 (30)\n6 (72)", session.Send("tap C", "tap (", "tap 2", "tap +", "tap 1", "tap )", "tap ×", "tap 2", "tap ="));
+            Assert.Contains("(2 (30)\n2 (72)", session.Send("tap (", "tap 2", "tap ="));
         }
 
         [Fact]

@@ -20,8 +20,8 @@ namespace Timely.Tests
             return new Tardis(Culture, ':').Evaluate(expression.AsSpan(), config);
         }
 
-        private static string Show(Warp warp, string format = null, TimeShortFormatType style = TimeShortFormatType.MmSs) =>
-            warp.ToString(format, 6, style).Replace("🎄", string.Empty);
+        private static string Show(Warp warp, string format = null, TimeShortFormatType style = TimeShortFormatType.MmSs, int decimals = 6) =>
+            warp.ToString(format, decimals, style).Replace("🎄", string.Empty);
 
         [Fact]
         public void EvaluatesAnExpressionMixingDurationsAndNumbers()
@@ -132,8 +132,8 @@ namespace Timely.Tests
         [Fact]
         public void NumbersTakeDecimalsAndFormats()
         {
-            Assert.Equal("0.333", new Warp(1d / 3).ToString(null, 3, TimeShortFormatType.MmSs).Replace("🎄", string.Empty));
-            Assert.Equal("1,234,567.5", new Warp(1234567.5).ToString("#,##0.##########", 6, TimeShortFormatType.MmSs).Replace("🎄", string.Empty));
+            Assert.Equal("0.333", Show(new Warp(1d / 3), decimals: 3));
+            Assert.Equal("1,234,567.5", Show(new Warp(1234567.5), "#,##0.##########"));
         }
     }
 }

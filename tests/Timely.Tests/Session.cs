@@ -6,8 +6,7 @@ using Timely.Device;
 
 namespace Timely.Tests
 {
-    /// <summary>The stand-in phone started in-process with a new data folder, what it prints captured.
-    /// The screen leaves out the 🎄 that Warp adds to numbers on 25 December.</summary>
+    /// <summary>The stand-in phone started in-process with a new data folder, what it prints captured.</summary>
     public sealed class Session : IDisposable
     {
         private readonly TextWriter _console = Console.Out;
@@ -36,15 +35,18 @@ namespace Timely.Tests
         public void Restart(params string[] args)
         {
             _phone = Phone.Start(args.Concat(new[] { "--data", Data }).ToArray());
-            Screen = _phone.Screen().Replace("🎄", string.Empty);
+            Screen = Shown(_phone.Screen());
         }
 
         public string Send(params string[] lines)
         {
             foreach (var line in lines)
-                Screen = _phone.Send(line).Replace("🎄", string.Empty);
+                Screen = Shown(_phone.Send(line));
             return Screen;
         }
+
+        /// <summary>The screen as the tests compare it: lines end in \n, and the 🎄 that Warp adds to numbers on 25 December is left out.</summary>
+        private static string Shown(string screen) => screen.Replace("\r", string.Empty).Replace("🎄", string.Empty);
 
         public void Dispose()
         {

@@ -12,8 +12,8 @@ namespace Timely.Tests
             using var session = new Session();
             Assert.Contains("== SettingsPage", session.Send("keys 12+3", "tap 12+3"));
             Assert.DoesNotContain("== SettingsPage", session.Send("tap Copy"));
-            Assert.Contains("\n78 (72)", session.Send("keys c78").Replace("\r", string.Empty));
-            Assert.Contains("\n12+3 (72)", session.Send("tap 78", "tap Paste").Replace("\r", string.Empty));
+            Assert.Contains("\n78 (72)", session.Send("keys c78"));
+            Assert.Contains("\n12+3 (72)", session.Send("tap 78", "tap Paste"));
             Xamarin.Essentials.Clipboard.SetTextAsync("2#");
             Assert.Contains("• SyntaxError: #", session.Send("tap 12+3", "tap Paste"));
         }
@@ -40,7 +40,7 @@ namespace Timely.Tests
         public void DigitGroupingGroupsTheResultAndTheExpression()
         {
             using var session = new Session();
-            Assert.Contains("\n1,234,567 (30)\n1,234,567 (", session.Send("keys 12", "tap 12", "switch Digit grouping", "keys c1234567=").Replace("\r", string.Empty));
+            Assert.Contains("\n1,234,567 (30)\n1,234,567 (", session.Send("keys 12", "tap 12", "switch Digit grouping", "keys c1234567="));
         }
 
         [Fact]
