@@ -239,9 +239,10 @@ namespace Timely.Calculator
                     {
                         // The base is peeked, not popped, so it remains for the pending + or -:
                         // 200-10% gives 200-20 = 180. With no operand, or a pending × or ÷, the
-                        // base is 1, so 50×10% is 50 × 0.1 = 5.
+                        // base is 1, so 50×10% is 50 × 0.1 = 5. With no operator pending, the base is
+                        // the previous result: 10% after 50 is 5.
                         var expr = index == lastIndex ? _expressionStack.Pop()
-                            : _expressionStack.Count < 1 || _operatorStack.Peek() == Operation.Multiplication || _operatorStack.Peek() == Operation.Division ? Expression.Constant(1d)
+                            : _expressionStack.Count < 1 || _operatorStack.FirstOrDefault() == Operation.Multiplication || _operatorStack.FirstOrDefault() == Operation.Division ? Expression.Constant(1d)
                             : (Expression)_expressionStack.Peek();
                         expressions[index] = expr;
                     }

@@ -86,6 +86,7 @@ namespace Timely.Tests
         {
             Assert.Equal(15, Evaluate("+5", previous: new Warp(10)).GetNumber());
             Assert.Equal(TimeSpan.FromMinutes(2), Evaluate("×2", previous: new Warp(TimeSpan.FromMinutes(1), ':')).GetTimeSpan());
+            Assert.Equal(5, Evaluate("10%", previous: new Warp(50)).GetNumber());
             Assert.Equal(TimeSpan.FromSeconds(90), Evaluate("0", previous: new Warp(TimeSpan.FromSeconds(90), ':')).GetTimeSpan());
             Assert.Equal(0, Evaluate("0").GetNumber());
         }
