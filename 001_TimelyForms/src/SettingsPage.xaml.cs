@@ -40,7 +40,7 @@ namespace Timely.Forms
             {
                 var hValString = h.ToString("D2");
                 HoursPicker.Items.Add(hValString);
-                if (h <= 60)
+                if (h < 60)
                 {
                     MinutesPicker.Items.Add(hValString);
                     SecondsPicker.Items.Add(hValString);

@@ -91,6 +91,8 @@ namespace Timely.Tests
             Assert.Contains("[,] [0] [:] [=]", session.Screen);
             Assert.Equal("2,5", Display(session.Send("keys 1.5+1=")));
             Assert.Contains("Decimal places: 6", session.Send("tap 1,5+1"));
+            using var danish = new Session(new CultureInfo("da-DK"));
+            Assert.Equal("02:15", Display(danish.Send("keys 1:30+45=")));
         }
 
         [Fact]

@@ -44,7 +44,8 @@ namespace Timely.Forms.Services
                 { ButtonCode.RParentheses, ')' },
             };
 
-            _charLookup = _codeLookup.ToDictionary(e => e.Value, e => e.Key);
+            // A character on two keys, as '.' for the group and time separators in da-DK, types the later key.
+            _charLookup = _codeLookup.GroupBy(e => e.Value).ToDictionary(g => g.Key, g => g.Last().Key);
             _charLookup.Add('/', ButtonCode.Divide);
             _charLookup.Add('*', ButtonCode.Multiply);
             _charLookup.Add('x', ButtonCode.Multiply);
