@@ -1,4 +1,4 @@
-// Stand-in for the Android platform, as far as Timely's Android head (003_TimelyDroid) and its
+// Stand-in for the Android platform, as far as Timely's Android head (Timely.Droid) and its
 // MainActivity call it, for Timely's stand-in device (stubs/Device). Numeric values are Android's own.
 using System;
 using System.Collections.Generic;
