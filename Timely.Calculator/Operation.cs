@@ -185,22 +185,20 @@ namespace Timely.Calculator
         };
 
         /// <summary>
-        /// Called with the base first and the percentage second, so "right" holds the base. The
-        /// result is base × percentage / 100, so 200 and 10 give 20.
+        /// Called with the base first and the percentage second. The result is
+        /// base × percentage / 100, so 200 and 10 give 20.
         /// </summary>
-        private static Expression PercentageOperation(Expression right, Expression left)
+        private static Expression PercentageOperation(Expression @base, Expression percentage)
         {
-            var mult = Multiplication;
-            var div = Division;
             var hundred = Expression.Constant(100d);
 
             // Operands arrive already coerced by Apply, so a long here means ticks, and the double
             // result is cast back to long.
-            var containsFlux = left.Type == FluxType || right.Type == FluxType;
+            var containsFlux = percentage.Type == FluxType || @base.Type == FluxType;
 
-            var denominator = div.Apply(Expression.Convert(left, CoercionType), hundred);
+            var denominator = Division.Apply(Expression.Convert(percentage, CoercionType), hundred);
 
-            var expr = mult.Apply(Expression.Convert(right, CoercionType), denominator);
+            var expr = Multiplication.Apply(Expression.Convert(@base, CoercionType), denominator);
 
             return containsFlux ? Expression.Convert(expr, FluxType) : expr;
         }

@@ -30,11 +30,8 @@ namespace Timely.Calculator
         private readonly char _timeSeparator;
         private readonly char _groupSeparator;
         private readonly CultureInfo _culture;
-        /// <summary>
-        /// Holds the opening bracket; _parenLeft holds the closing one.
-        /// </summary>
-        private readonly char _parenRight = '(';
-        private readonly char _parenLeft = ')';
+        private readonly char _parenLeft = '(';
+        private readonly char _parenRight = ')';
         private readonly char _hourFormat = 'h';
         private readonly char _minuteFormat = 'm';
         private readonly char _secondFormat = 's';
@@ -148,7 +145,7 @@ namespace Timely.Calculator
                                 if (char.IsDigit(expressionSpan[i])
                                         || expressionSpan[i] == _timeSeparator
                                         || Operation.IsOp(expressionSpan[i], Operation.Subtraction)
-                                        || expressionSpan[i] == _parenRight)
+                                        || expressionSpan[i] == _parenLeft)
                                 {
                                     _operatorStack.Push(Operation.Modulo);
                                     continue;
@@ -172,7 +169,7 @@ namespace Timely.Calculator
                             _operatorStack.Push(currentOperation);
                         }
                     }
-                    else if (currentChar == _parenRight)
+                    else if (currentChar == _parenLeft)
                     {
                         i++;
                         _operatorStack.Push(Parentheses.Left);
@@ -184,7 +181,7 @@ namespace Timely.Calculator
                             _operatorStack.Push(Operation.UnaryMinus);
                         }
                     }
-                    else if (currentChar == _parenLeft)
+                    else if (currentChar == _parenRight)
                     {
                         i++;
                         // Reduces back to the matching opening bracket and drops it. A closing
@@ -231,7 +228,7 @@ namespace Timely.Calculator
                 var op = (Operation)_operatorStack.Pop();
                 var expressions = new Expression[op.NumberOfOperands];
 
-                var lastIndex = (op.NumberOfOperands - 1);
+                var lastIndex = op.NumberOfOperands - 1;
 
                 for (var index = lastIndex; index >= 0; index--)
                 {
@@ -243,7 +240,7 @@ namespace Timely.Calculator
                         // the previous result: 10% after 50 is 5.
                         var expr = index == lastIndex ? _expressionStack.Pop()
                             : _expressionStack.Count < 1 || _operatorStack.FirstOrDefault() == Operation.Multiplication || _operatorStack.FirstOrDefault() == Operation.Division ? Expression.Constant(1d)
-                            : (Expression)_expressionStack.Peek();
+                            : _expressionStack.Peek();
                         expressions[index] = expr;
                     }
                     else
@@ -316,7 +313,7 @@ namespace Timely.Calculator
 
                 if (hasMore)
                 {
-                    var h = operandSpan.Slice(0, secondToLastIdx - 0);
+                    var h = operandSpan.Slice(0, secondToLastIdx);
                     hours = h.Length > 0 ? double.Parse(h) : 0;
                 }
                 else if (timeShortFormat == TimeShortFormatType.HhMm)
@@ -338,7 +335,7 @@ namespace Timely.Calculator
                 if (lastChar == _hourFormat)
                 {
                     return Expression.Constant(new Flux(new TimeSpan(
-                                                            int.Parse(operandSpan.Slice(0, operandSpan.Length - 1 - 0)),
+                                                            int.Parse(operandSpan.Slice(0, operandSpan.Length - 1)),
                                                             0,
                                                             0)));
                 }
@@ -346,7 +343,7 @@ namespace Timely.Calculator
                 {
                     return Expression.Constant(new Flux(new TimeSpan(
                                                             0,
-                                                            int.Parse(operandSpan.Slice(0, operandSpan.Length - 1 - 0)),
+                                                            int.Parse(operandSpan.Slice(0, operandSpan.Length - 1)),
                                                             0)));
                 }
                 else if (lastChar == _secondFormat)
@@ -354,7 +351,7 @@ namespace Timely.Calculator
                     return Expression.Constant(new Flux(new TimeSpan(
                                                             0,
                                                             0,
-                                                            int.Parse(operandSpan.Slice(0, operandSpan.Length - 1 - 0)))));
+                                                            int.Parse(operandSpan.Slice(0, operandSpan.Length - 1)))));
                 }
                 // Parsed with this culture, allowing an exponent and thousands separators.
                 return Expression.Constant(double.Parse(operandSpan, NumberStyles.Float | NumberStyles.AllowThousands, _culture));
