@@ -67,7 +67,7 @@ namespace Timely.Droid.Renderers
 
         private bool HandleKeyCode([GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
-            var buttonCode = (ButtonCode)int.MinValue;
+            var buttonCode = ButtonCode.NoOp;
 
             if (keyCode >= Keycode.Num0 && keyCode <= Keycode.Num9)
                 buttonCode = (ButtonCode)(keyCode - Keycode.Num0);
@@ -75,7 +75,7 @@ namespace Timely.Droid.Renderers
             if (keyCode >= Keycode.Numpad0 && keyCode <= Keycode.Numpad9)
                 buttonCode = (ButtonCode)(keyCode - Keycode.Numpad0);
 
-            if (buttonCode != (ButtonCode)int.MinValue && (e.Modifiers & (MetaKeyStates.ShiftOn | MetaKeyStates.ShiftLeftOn | MetaKeyStates.ShiftRightOn)) != 0)
+            if (buttonCode != ButtonCode.NoOp && (e.Modifiers & (MetaKeyStates.ShiftOn | MetaKeyStates.ShiftLeftOn | MetaKeyStates.ShiftRightOn)) != 0)
             {
                 switch (buttonCode)
                 {
@@ -155,7 +155,7 @@ namespace Timely.Droid.Renderers
                     break;
             }
 
-            if (buttonCode != (ButtonCode)int.MinValue)
+            if (buttonCode != ButtonCode.NoOp)
             {
                 _mainPage?.OnPhysicalKeyUp(buttonCode);
                 return true;

@@ -55,9 +55,9 @@ namespace Timely.Forms.Code
             var index = input.Count - 1;
             var lastCode = input[index];
 
-            // A trailing time unit, from Days to Days+3, is stepped over so the code before it is
+            // A trailing time unit, from Days to Seconds, is stepped over so the code before it is
             // checked, but only when another code exists.
-            if (lastCode >= ButtonCode.Days && lastCode <= ButtonCode.Days + 3 && input.Count > 1)
+            if (lastCode >= ButtonCode.Days && lastCode <= ButtonCode.Seconds && input.Count > 1)
             {
                 --index;
                 lastCode = input[index];
@@ -67,7 +67,7 @@ namespace Timely.Forms.Code
             if (lastCode.IsCodeOperator() && lastCode != ButtonCode.Percent)
                 input.RemoveAt(index);
 
-            // Closes every open bracket; two unmatched LeftBrackets add two RightBrackets. A zero
+            // Closes every open bracket; two unmatched LParentheses add two RParentheses. A zero
             // or negative difference adds none.
             var diff = input.ParenthesesDiff();
 
@@ -92,8 +92,8 @@ namespace Timely.Forms.Code
 
             if (nextCode == ButtonCode.DecimalSeparator || nextCode == ButtonCode.TimeSeparator)
             {
-                // Point or Time straight after an operator gets a leading Zero, so "1+" followed
-                // by Point becomes "1+0.".
+                // DecimalSeparator or TimeSeparator straight after an operator gets a leading Zero,
+                // so "1+" followed by DecimalSeparator becomes "1+0.".
                 if (lastCode.IsCodeOperator())
                     input.Add(ButtonCode.Zero);
             }
@@ -108,16 +108,16 @@ namespace Timely.Forms.Code
 
             if (nextCode == ButtonCode.DecimalSeparator)
             {
-                // Point needs a code from 0 to Nine before it and no Point in the current run of
-                // such codes.
-                if (lastCode < 0 || lastCode > ButtonCode.Nine || input.OperandPointCount() > 0)
+                // DecimalSeparator needs a code from Zero to Nine before it and no DecimalSeparator
+                // in the current run of such codes.
+                if (lastCode < ButtonCode.Zero || lastCode > ButtonCode.Nine || input.OperandDecimalSeparatorCount() > 0)
                     return false;
             }
 
             if (nextCode == ButtonCode.TimeSeparator)
             {
-                // At most two Time separators are allowed per operand, as in h:m:s.
-                if (lastCode == ButtonCode.DecimalSeparator || input.OperandColonCount() >= 2)
+                // At most two TimeSeparators are allowed per operand, as in h:m:s.
+                if (lastCode == ButtonCode.DecimalSeparator || input.OperandTimeSeparatorCount() >= 2)
                     return false;
             }
 
@@ -130,7 +130,7 @@ namespace Timely.Forms.Code
             return true;
         }
 
-        private static int OperandColonCount(this IList<ButtonCode> input)
+        private static int OperandTimeSeparatorCount(this IList<ButtonCode> input)
         {
             var count = 0;
 
@@ -151,7 +151,7 @@ namespace Timely.Forms.Code
             return count;
         }
 
-        private static int OperandPointCount(this IList<ButtonCode> input)
+        private static int OperandDecimalSeparatorCount(this IList<ButtonCode> input)
         {
             var count = 0;
 
@@ -163,7 +163,7 @@ namespace Timely.Forms.Code
 
                     if (bc == ButtonCode.DecimalSeparator)
                         ++count;
-                    else if (bc < 0 || bc > ButtonCode.Nine)
+                    else if (bc < ButtonCode.Zero || bc > ButtonCode.Nine)
                         break;
                 }
             }

@@ -249,7 +249,7 @@ namespace Timely.Forms.ViewModels
 
         private void ChangeTheme()
         {
-            ThemeManager.ChangeTheme((AppTheme)((Preferences.Get(nameof(AppTheme), 0) + 1) % 2));
+            ThemeManager.ChangeTheme((AppTheme)((Preferences.Get(nameof(AppTheme), (int)AppTheme.Default) + 1) % 2));
         }
 
         private void AppRating()
@@ -343,7 +343,7 @@ namespace Timely.Forms.ViewModels
                                 var dayLengthSpan = new TimeSpan(DayLengthHours, DayLengthMinutes, DayLengthSeconds);
                                 var inputCodes = _input;
 
-                                //Evaluated
+                                //Previous result
                                 Warp lastResult = null;
                                 Warp formattedResult = null;
                                 if (_input.FirstOrDefault() == ButtonCode.PreviousResult)
