@@ -4,10 +4,10 @@ namespace Timely.Forms
 {
 	public class ColorEntryCell : EntryCell
 	{
-		public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Xamarin.Forms.Color), typeof(ColorEntryCell), Xamarin.Forms.Color.Black, BindingMode.OneWay, null, null, null, null, null);
-		public Xamarin.Forms.Color TextColor
+		public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(ColorEntryCell), Color.Black);
+		public Color TextColor
 		{
-			get => (Xamarin.Forms.Color)GetValue(TextColorProperty);
+			get => (Color)GetValue(TextColorProperty);
 		}
 	}
 }

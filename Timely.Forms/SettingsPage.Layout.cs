@@ -231,7 +231,7 @@ namespace Timely.Forms
 
         static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         static Button CreateCopyPasteButton(string textKey, SettingItem item)

@@ -19,7 +19,7 @@ namespace Timely.Droid.Services
             textView.SetTypeface(font, TypefaceStyle.Normal);
             textView.TextSize = (float)size;
             textView.Paint.GetTextBounds(text, 0, text.Length, bounds);
-            return (bounds.Width()) / Resources.System.DisplayMetrics.ScaledDensity;
+            return bounds.Width() / Resources.System.DisplayMetrics.ScaledDensity;
         }
     }
 }

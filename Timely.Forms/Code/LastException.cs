@@ -27,7 +27,7 @@ namespace Timely.Forms.Code
         public string GetString()
         {
             var str = "Last error: " + RaisedException.Message + Environment.NewLine;
-            str += ("Input: " + string.Join(",", ExceptionalInput.Cast<int>()));
+            str += "Input: " + string.Join(",", ExceptionalInput.Cast<int>());
             return str;
         }
     }

@@ -399,7 +399,7 @@ namespace Timely.Forms.ViewModels
 
                                     if (result.GetTimeSpan() == null)
                                     {
-                                        var actualTicks = Convert.ToInt64((result.GetNumber()) * (durationTicks));
+                                        var actualTicks = Convert.ToInt64(result.GetNumber() * durationTicks);
 
                                         result = _previousFormattedResult = new Warp(TimeSpan.FromTicks(actualTicks), _buttonService.TimeSeparator);
                                     }
@@ -417,12 +417,12 @@ namespace Timely.Forms.ViewModels
                             }
                             catch (Exception ex)
                             {
-                                var config = new Dictionary<string, string>()
+                                var data = new Dictionary<string, string>()
                                 {
                                     { nameof(ExpressionText), GetExpression(_input) },
                                 };
 
-                                Logger.Error(ex, config);
+                                Logger.Error(ex, data);
                                 ExpressionText = ex.GetType() == typeof(OverflowException) ? AppResources.Overflow : AppResources.Error;
                                 if (_lastException == null)
                                 {
