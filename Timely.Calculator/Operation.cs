@@ -185,8 +185,8 @@ namespace Timely.Calculator
         };
 
         /// <summary>
-        /// Called with the base first and the percentage second. The result is
-        /// base × percentage / 100, so 200 and 10 give 20.
+        /// Called with the base first and the percentage second. The result is base × percentage /
+        /// 100, so 200 and 10 give 20.
         /// </summary>
         private static Expression PercentageOperation(Expression @base, Expression percentage)
         {
